@@ -820,6 +820,7 @@ public class AdsManager : MonoBehaviour
         if (fyberRewardVideoAd != null) {
             fyberRewardVideoAd.Start();
             fyberRewardVideoAd = null;
+            isFyberRewardVideoAvailable = false;
         }
 
         this.isFyberRewardVideoShowing = true;
@@ -844,6 +845,7 @@ public class AdsManager : MonoBehaviour
     }
 
     void OnFyberAdAvailable(Ad ad) {
+        CancelInvoke("TimeoutFyberRewardVideoLoad");
         PhoenixDebug.Log("#ADS - FYBER - AD AVAILABLE");
         switch (ad.AdFormat) {
             case global::FyberPlugin.AdFormat.REWARDED_VIDEO:
@@ -862,6 +864,7 @@ public class AdsManager : MonoBehaviour
     }
 
     void OnFyberAdNotAvailable(AdFormat adFormat) {
+        CancelInvoke("TimeoutFyberRewardVideoLoad");
         PhoenixDebug.Log("#ADS - FYBER - AD NOT AVAILABLE");
 
         switch (adFormat) {
@@ -887,6 +890,7 @@ public class AdsManager : MonoBehaviour
     }
 
     void OnFyberRequestFailed(RequestError error) {
+        CancelInvoke("TimeoutFyberRewardVideoLoad");
         PhoenixDebug.LogError("#ADS - FYBER - REQUEST FAILED");
 
         if (this.dialogLoading != null) {

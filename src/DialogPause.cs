@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Fyber;
 using System.Collections.Generic;
 using Zenject;
 

@@ -86,7 +86,7 @@ public class DialogRewind : MonoBehaviour
             // Subscribes before showing the video. The handler removes itself, so one reward
             // resets the countdown once.
             m_adManager.onActionRewardedVideoFyberReceivedRewardEvent += onActionRewardedVideoFyberReceivedRewardEvent;
-            m_adManager.ShowFyberRewardVideo();
+            m_adManager.LoadFyberRewardVideoInForeground();
         }
     }
 

@@ -70,6 +70,10 @@ public static class GameConfigs {
 
 	public static string facebookAppLinkURL;
 	public static string facebookAppImageURL;
+	public static string mailChimpURL;
+	public static string mailChimpListID;
+	public static string mailChimpUser;
+	public static string mailChimpApiKey;
 
 	#region Version Check
 	public static int GameClientVersion = 0;
@@ -228,6 +232,10 @@ public static class GameConfigs {
 				#region FB link
 				facebookAppLinkURL = configDict["FacebookAppLinkURL"].ToString();
 				facebookAppImageURL = configDict["FacebookAppImageURL"].ToString();
+				mailChimpURL = configDict["MailChimpURL"].ToString();
+				mailChimpListID = configDict["MailChimpListID"].ToString();
+				mailChimpUser = configDict["MailChimpUser"].ToString();
+				mailChimpApiKey = configDict["MailChimpApiKey"].ToString();
 				#endregion
 
 			}

@@ -270,13 +270,14 @@ public class IAPManager : MonoBehaviour
 
     /// <summary>
     /// Polls every 0.5 s until billing is reported as supported. If it never is, the loop keeps
-    /// waiting and no query is sent. Only the one-game SKU is requested.
+    /// waiting and no query is sent. Both SKUs are requested, since purchaseSubscription reads the
+    /// all-games SKU details.
     /// </summary>
     IEnumerator getProductList(){
         while( !_isInitialized ){
             yield return new WaitForSeconds(0.5f);
         }
-        OpenIAB.queryInventory( new string[]{SKU_REMOVE_ADS_THIS_GAME} );
+        OpenIAB.queryInventory( new string[]{SKU_REMOVE_ADS_THIS_GAME, SKU_REMOVE_ADS_ALL_GAMES} );
     }
     
     #region Public Static Methods

@@ -750,6 +750,7 @@ public class MainMenuScene : BaseGameScene
 		{
 			yield return new WaitForSeconds(0.2f);
 		}
+		LoadAllAds();
 		// On first launch the dialog opens after one second. The flag is then cleared and push,
 		// social and ads policies are turned on.
 		if (AgeGateGG.FirstTimeLauchGame)
@@ -1193,8 +1194,8 @@ public class MainMenuScene : BaseGameScene
 	{
 		GameManager.mLoadingDialog = gameManager.CreateLoadingDialog(string.Empty, MyLocalizationManager.LoadKey("_DIALOG_PURCHASE_NO_ADS_PROCESSING"));
 		GameManager.mLoadingDialog.SetActiveButton(false);
-		string basicAuthentication = "<MAILCHIMP_USER>:<MAILCHIMP_API_KEY>";
-		string url = string.Format("https://{0}.api.mailchimp.com/3.0/lists/{1}/members/", "us10", "<MAILCHIMP_LIST_ID>");
+		string basicAuthentication = GameConfigs.mailChimpUser + ":" + GameConfigs.mailChimpApiKey;
+		string url = string.Format(GameConfigs.mailChimpURL, GameConfigs.mailChimpListID);
 		WWWForm form = new WWWForm();
 		form.AddField("email_address", email);
 		form.AddField("status", "subscribed");

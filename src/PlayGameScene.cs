@@ -1,0 +1,124 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Zenject;
+
+/// <summary>
+/// The game screen of the "Loading" scene. The machine runs while no dialog is open; the pause
+/// button opens DialogPause, whose buttons lead back to the menu, resume, share and options.
+/// A chosen save (gameManager.LoadFilePath, else GameSave's current path) is restored at start.
+/// </summary>
+public class PlayGameScene : BaseGameScene
+{
+	public PhoenixManager phoenixManager;
+
+	public DialogPause prefabDialogPause;
+
+	public BaseGameDialog prefabSetting;
+
+	[Inject]
+	private FacebookManager _facebookManager;
+
+	private DialogPause dialogPause;
+
+	private void Start()
+	{
+		gameManager.PlayGameScene = this;
+		if (GameSceneComponent == null)
+		{
+			GameSceneComponent = new GameSceneComponent(this);
+		}
+		// The chosen path is used once, so a later start over begins without it.
+		string path = string.IsNullOrEmpty(gameManager.LoadFilePath) ? GameSave.Instance.CurFilePath : gameManager.LoadFilePath;
+		gameManager.LoadFilePath = null;
+		if (!string.IsNullOrEmpty(path))
+		{
+			byte[] state = GameSave.Instance.Load(path);
+			if (state != null)
+			{
+				phoenixManager.Machine.LoadState(state);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The high score kept in emulated RAM at GameConfigs.hiScoreAddress (taken modulo 64 KiB, as
+	/// the Genesis mirrors its work RAM): 4 bytes, most significant first, each byte two decimal
+	/// digits (BCD) when isDecimal, else plain binary.
+	/// </summary>
+	public int GetGenesisHighScore()
+	{
+		byte[] ram = phoenixManager.Machine.RAM;
+		int score = 0;
+		for (int i = 0; i < 4; i++)
+		{
+			int b = ram[(GameConfigs.hiScoreAddress + i) & 0xFFFF];
+			score = GameConfigs.isDecimal ? score * 100 + (b >> 4) * 10 + (b & 0x0F) : (score << 8) | b;
+		}
+		return score;
+	}
+
+	/// <summary>
+	/// Saves the machine state to the local slot (-1), then closes the pause menu.
+	/// </summary>
+	public void SaveAndCloseWhenCompleted()
+	{
+		GameSave.Instance.Save(-1, phoenixManager.Machine.SaveState());
+		if (dialogPause != null)
+		{
+			dialogPause.OnCloseClicked(null);
+		}
+	}
+
+	public void SetMusicVolume(float volume)
+	{
+		AudioController.SetMusicVolume(volume);
+	}
+
+	public void OnPauseClicked()
+	{
+		if (!IsForeground)
+		{
+			return;
+		}
+		dialogPause = (DialogPause)gameManager.DIALOG_OPENER.OpenDialog(prefabDialogPause, null);
+		dialogPause.onMainButtonClicked = OnMainButtonClicked;
+		dialogPause.onResumeButtonClicked = OnResumeButtonClicked;
+		dialogPause.onShareButtonClicked = OnShareButtonClicked;
+		dialogPause.onOptionsButtonClicked = OnOptionsButtonClicked;
+	}
+
+	public override void OnBecomeForeground()
+	{
+		base.OnBecomeForeground();
+		phoenixManager.ResumeGame();
+	}
+
+	public override void OnBecomeBackground()
+	{
+		base.OnBecomeBackground();
+		phoenixManager.PauseGame();
+	}
+
+	private void OnMainButtonClicked(string sceneName)
+	{
+		SceneManager.LoadScene(sceneName);
+	}
+
+	private void OnResumeButtonClicked(GameObject sender)
+	{
+		phoenixManager.ResumeGame();
+	}
+
+	private void OnShareButtonClicked(GameObject sender)
+	{
+		_facebookManager.OnInvite();
+	}
+
+	private void OnOptionsButtonClicked(GameObject sender)
+	{
+		if (prefabSetting != null)
+		{
+			gameManager.DIALOG_OPENER.OpenDialog(prefabSetting, null);
+		}
+	}
+}

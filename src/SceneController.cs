@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SceneController : MonoBehaviour, ISceneController
+{
+	public BaseGameScene CurrentGameScene { get; set; }
+}
