@@ -35,7 +35,8 @@ public static class ExampleProgram
 				}
 				break;
 			case "type":
-				if (words.Length < 3 || !World.TypeInto(words[1], words[2]))
+				// "type FIELD" alone empties the field.
+				if (words.Length < 2 || !World.TypeInto(words[1], words.Length > 2 ? words[2] : string.Empty))
 				{
 					Console.WriteLine("  no such field on the top dialog");
 				}
@@ -50,11 +51,16 @@ public static class ExampleProgram
 			case "wait":
 				seconds = words.Length > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 1f;
 				break;
+			case "restart":
+				// The app is opened again on the same device (PlayerPrefs, saves and servers kept);
+				// "restart new" opens it on a new device.
+				World.Boot(null, words.Length > 1 && words[1] == "new" ? null : Application.persistentDataPath);
+				break;
 			case "quit":
 				server.Stop();
 				return;
 			default:
-				Console.WriteLine("  commands: tap METHOD [ARG], type FIELD TEXT, back, offline, online, wait SECONDS, quit");
+				Console.WriteLine("  commands: tap METHOD [ARG], type FIELD TEXT, back, offline, online, wait SECONDS, restart [new], quit");
 				continue;
 			}
 			// Real time passes too, so the newsletter's HTTP request to the local server can finish.

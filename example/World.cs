@@ -21,9 +21,10 @@ public static class World
 	/// A new world: the engine is reset, setup runs (e.g. PlayerPrefs of an earlier start), the
 	/// project context is installed and "MainMenu" is loaded and started.
 	/// </summary>
-	public static void Boot(Action setup = null)
+	public static void Boot(Action setup = null, string dataPath = null)
 	{
-		Host.Reset();
+		// dataPath: an earlier world's persistentDataPath, for a restart on the same device.
+		Host.Reset(dataPath);
 		Application.productName = "Revenge of Shinobi";
 		Application.version = "1.0.0";
 		if (setup != null)
@@ -82,6 +83,13 @@ public static class World
 		{
 			Fill(dialog);
 		}
+		// The remove-ads items are buttons in the prefab (InitItems sets their interactable).
+		DialogRemoveAds removeAds = (DialogRemoveAds)Dialogs[typeof(DialogRemoveAds)];
+		removeAds.productItem.AddComponent<Button>();
+		removeAds.subscriptionItem.AddComponent<Button>();
+		// Their hint prefab fields are typed BaseGameDialog, so Fill can't tell which prefab they take.
+		removeAds.prefabRemoveAdsDescDialog = Dialogs[typeof(DialogRemoveDescAds)];
+		((DialogDorbetorForever)Dialogs[typeof(DialogDorbetorForever)]).mPrefabRemoveAdsDescDialog = Dialogs[typeof(DialogRemoveDescAds)];
 	}
 
 	/// <summary>
@@ -119,6 +127,11 @@ public static class World
 					|| fieldType == typeof(InputField) || fieldType == typeof(Animator) || fieldType == typeof(MyClasses.MyUGUIButton))
 				{
 					Component child = Child(component.gameObject, field.Name).AddComponent(fieldType);
+					if (fieldType == typeof(Button))
+					{
+						// A UI button draws through the Image beside it, as Unity's default button.
+						child.gameObject.AddComponent<Image>();
+					}
 					field.SetValue(component, child);
 					Fill(child);
 				}

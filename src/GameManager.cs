@@ -177,13 +177,15 @@ public class GameManager : MonoBehaviour
 
 	/// <summary>
 	/// Rate us: rate, feedback, or dismissed for later. Shown once (see ShouldShowRateUsDialog).
+	/// Dismissing reaches the caller through onClosePopDialogAction alone, so laterAction is not
+	/// also set as closeAction (that would run "later" twice).
 	/// </summary>
 	public Dialog2Buttons CreateRateUsDialog(Action<string> rateAction, Action<string> feedbackAction, Action<string> laterAction)
 	{
 		PlayerPrefs.SetInt(key_rate_us_shown, 1);
 		string title = MyLocalizationManager.LoadKey("_DIALOG_TITLE_RATE_US");
 		string content = MyLocalizationManager.LoadKey("_DIALOG_CONTENT_RATE_US");
-		return CreateYesNoDialog(string.Empty, title, content, MyLocalizationManager.LoadKey("_DIALOG_BUTTON_RATE"), MyLocalizationManager.LoadKey("_DIALOG_BUTTON_FEEDBACK"), rateAction, feedbackAction, true, true, laterAction);
+		return CreateYesNoDialog(string.Empty, title, content, MyLocalizationManager.LoadKey("_DIALOG_BUTTON_RATE"), MyLocalizationManager.LoadKey("_DIALOG_BUTTON_FEEDBACK"), rateAction, feedbackAction, true, true, null);
 	}
 
 	/// <summary>

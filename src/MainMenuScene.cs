@@ -844,13 +844,13 @@ public class MainMenuScene : BaseGameScene
 	}
 
 	/// <summary>
-	/// Runs once per subscription. The banner is shown only in the foreground and only for users
-	/// who get ads.
+	/// Runs once per subscription. The banner is shown only in the foreground, not under an open
+	/// web page, and only for users who get ads.
 	/// </summary>
 	private void onActionBannerLoadedEvent(string arg)
 	{
 		_adManager.onActionBannerLoadedEvent -= onActionBannerLoadedEvent;
-		if (IsForeground)
+		if (IsForeground && !webviewNews.activeInHierarchy)
 		{
 			if (AccountManager.Instance.IsNoAdsVersion || AccountManager.Instance.IsUnderAge_And_IsInAdBlockedRegion)
 			{

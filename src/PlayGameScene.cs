@@ -116,9 +116,12 @@ public class PlayGameScene : BaseGameScene
 
 	private void OnOptionsButtonClicked(GameObject sender)
 	{
-		if (prefabSetting != null)
+		// Set up as the menu's settings: title, sound and the invite (through the share handler).
+		DialogSettings settings = gameManager.DIALOG_OPENER.OpenDialog(prefabSetting, null) as DialogSettings;
+		if (settings != null)
 		{
-			gameManager.DIALOG_OPENER.OpenDialog(prefabSetting, null);
+			settings.Preconfigure(this, null, MyClasses.MyLocalizationManager.LoadKey("_SETTINGS_TITLE"), new System.Collections.Generic.List<EnumCollection.SettingsType> { EnumCollection.SettingsType.Sound, EnumCollection.SettingsType.Invite });
+			settings.onBtnFBInvitedClicked = OnShareButtonClicked;
 		}
 	}
 }
