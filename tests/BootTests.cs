@@ -93,4 +93,20 @@ public class BootTests
 		Assert.Equal("MainMenu", Host.CurrentScene);
 		Assert.DoesNotContain(Host.TakeReports(), line => line.Contains("interstitial shown"));
 	}
+
+	[Fact]
+	public void DismissingRateUsContinuesToTheStartGameDialogOnce()
+	{
+		World.Boot(() => { AgeGateGG.FirstTimeLauchGame = false; PlayerPrefs.SetInt("key_app_open_count", 4); });
+		Host.Wait(1.5f);
+		// The fifth open: the cross-promotion's dismiss offers the newsletter first.
+		World.Tap("OnCloseClicked");
+		GameSave.Instance.Save(1, new byte[] { 1 });
+		Assert.True(World.Tap("OnBtnStartClicked"));
+		Assert.NotNull(World.Top<Dialog2Buttons>());
+		Host.PressKey(KeyCode.Escape);
+		Host.Wait(0.5f);
+		Assert.Single(World.Scene.dialogStack);
+		Assert.NotNull(World.Top<DialogStartGame>());
+	}
 }
