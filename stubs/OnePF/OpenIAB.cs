@@ -45,7 +45,6 @@ namespace OnePF
 	{
 		public string Sku;
 		public string OrderId;
-		public string Token;
 
 		public override string ToString()
 		{
@@ -252,7 +251,7 @@ namespace OnePF
 				return;
 			}
 			s.orders++;
-			Purchase p = new Purchase { Sku = sku, OrderId = "GPA.0000-" + s.orders, Token = Guid.NewGuid().ToString("N") };
+			Purchase p = new Purchase { Sku = sku, OrderId = "GPA.0000-" + s.orders };
 			s.owned[sku] = p;
 			s.paidOrders[p.OrderId] = sku;
 			string storeSku;

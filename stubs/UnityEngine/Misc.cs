@@ -15,15 +15,6 @@ namespace UnityEngine
 		public float x;
 		public float y;
 		public float z;
-
-		public Vector3(float x, float y, float z)
-		{
-			this.x = x;
-			this.y = y;
-			this.z = z;
-		}
-
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
 	}
 
 	public struct Color32
@@ -53,8 +44,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
-		Return = 13,
 		Escape = 27
 	}
 
@@ -87,7 +76,6 @@ namespace UnityEngine
 	public enum NetworkReachability
 	{
 		NotReachable,
-		ReachableViaCarrierDataNetwork,
 		ReachableViaLocalAreaNetwork
 	}
 
@@ -144,27 +132,11 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) => Set(key, 'i', value.ToString(CultureInfo.InvariantCulture));
 
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			string v = Get(key, 'f');
-			return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
-		}
-
-		public static void SetFloat(string key, float value) => Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
-
 		public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
 
 		public static void SetString(string key, string value) => Set(key, 's', value ?? string.Empty);
 
 		public static bool HasKey(string key) => values.ContainsKey(key);
-
-		public static void DeleteKey(string key)
-		{
-			if (values.Remove(key))
-			{
-				Save();
-			}
-		}
 	}
 
 	public static class Resources
@@ -243,8 +215,6 @@ namespace UnityEngine
 	{
 		/// <summary>host only (Unity builds a material from a shader): a material of that name.</summary>
 		public Material(string name) => this.name = name;
-
-		public Material(Material source) => name = source.name;
 	}
 
 	public class AudioClip : Object

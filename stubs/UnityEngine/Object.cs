@@ -383,10 +383,6 @@ namespace UnityEngine
 
 		public Vector3 position { get; set; }
 
-		public int childCount => children.Count;
-
-		public Transform GetChild(int index) => children[index];
-
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		public Transform Find(string name) => children.Find(c => c.name == name);
@@ -468,16 +464,6 @@ namespace UnityEngine
 			Host.Advance(c);
 			return c;
 		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-			{
-				routine.done = true;
-			}
-		}
-
-		public void StopCoroutine(IEnumerator routine) => Host.coroutines.ForEach(c => c.done |= c.routine == routine);
 
 		public void StopAllCoroutines() => Host.coroutines.ForEach(c => c.done |= c.owner == this);
 

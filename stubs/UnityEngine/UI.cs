@@ -21,7 +21,6 @@ namespace UnityEngine.UI
 
 	public class Toggle : MonoBehaviour
 	{
-		public bool isOn { get; set; }
 	}
 
 	public class InputField : MonoBehaviour
