@@ -93,12 +93,7 @@ public class GameSceneComponent
 	{
 		if (adsManager == null)
 		{
-			GameObject gameCore = GameObject.Find("GameCore(Clone)");
-			adsManager = (gameCore != null) ? gameCore.GetComponent<AdsManager>() : null;
-			if (adsManager == null)
-			{
-				adsManager = UnityEngine.Object.FindObjectOfType<AdsManager>();
-			}
+			adsManager = UnityEngine.Object.FindObjectOfType<AdsManager>();
 		}
 		return adsManager;
 	}

@@ -51,23 +51,8 @@ namespace CaldeZa
 			public readonly Dictionary<string, string> paymentOfOrder = new Dictionary<string, string>();
 		}
 
-		// One server per host world (its persistentDataPath): kept across a restart on the same
-		// device, empty in a new world.
-		private static readonly Dictionary<string, Server> servers = new Dictionary<string, Server>();
-
-		private static Server Data
-		{
-			get
-			{
-				Server s;
-				if (!servers.TryGetValue(Application.persistentDataPath, out s))
-				{
-					s = new Server();
-					servers[Application.persistentDataPath] = s;
-				}
-				return s;
-			}
-		}
+		// One server per host world: kept across a restart on the same device, empty in a new world.
+		private static Server Data => Host.Device<Server>();
 
 		/// <summary>The newest client version the server offers (GameConfigs' number form, 1.2.3 = 123). 0: none newer.</summary>
 		public static int NewestClientVersion

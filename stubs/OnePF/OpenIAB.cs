@@ -134,23 +134,8 @@ namespace OnePF
 			public readonly Dictionary<string, string> paidOrders = new Dictionary<string, string>();
 		}
 
-		// The store's records belong to the device: one per host world (its persistentDataPath), so
-		// they are kept across a restart on the same device and a new world starts empty.
-		private static readonly Dictionary<string, Store> devices = new Dictionary<string, Store>();
-
-		private static Store S
-		{
-			get
-			{
-				Store s;
-				if (!devices.TryGetValue(Application.persistentDataPath, out s))
-				{
-					s = new Store();
-					devices[Application.persistentDataPath] = s;
-				}
-				return s;
-			}
-		}
+		// The store's records belong to the device: kept across a restart on it, empty in a new world.
+		private static Store S => Host.Device<Store>();
 
 		/// <summary>Test hook: only a test calls this. Purchases of this SKU are paid from now on.</summary>
 		public static void MarkPaid(string sku)

@@ -209,6 +209,23 @@ namespace UnityEngine
 			}
 		}
 
+		private static readonly Dictionary<(Type, string), object> devices = new Dictionary<(Type, string), object>();
+
+		/// <summary>
+		/// host only: a stand-in's records that belong to the device, one per persistentDataPath, so
+		/// they are kept across a restart on the same device (Reset(path)) and a new world starts empty.
+		/// </summary>
+		public static T Device<T>() where T : class, new()
+		{
+			object state;
+			if (!devices.TryGetValue((typeof(T), Application.persistentDataPath), out state))
+			{
+				state = new T();
+				devices[(typeof(T), Application.persistentDataPath)] = state;
+			}
+			return (T)state;
+		}
+
 		/// <summary>host only: one line saying what a stand-in did (thread-safe).</summary>
 		public static void Report(string line)
 		{
