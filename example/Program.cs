@@ -51,16 +51,21 @@ public static class ExampleProgram
 			case "wait":
 				seconds = words.Length > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 1f;
 				break;
+			case "update":
+				// The game server offers a client version one above the app's.
+				CaldeZa.PhoenixSDK.NewestClientVersion = GameConfigs.GameClientVersion + 1;
+				break;
 			case "restart":
 				// The app is opened again on the same device (PlayerPrefs, saves and servers kept);
-				// "restart new" opens it on a new device.
-				World.Boot(null, words.Length > 1 && words[1] == "new" ? null : Application.persistentDataPath);
+				// "restart new" opens it on a new device. The connection stays as it was.
+				bool online = Host.Online;
+				World.Boot(() => Host.Online = online, words.Length > 1 && words[1] == "new" ? null : Application.persistentDataPath);
 				break;
 			case "quit":
 				server.Stop();
 				return;
 			default:
-				Console.WriteLine("  commands: tap METHOD [ARG], type FIELD TEXT, back, offline, online, wait SECONDS, restart [new], quit");
+				Console.WriteLine("  commands: tap METHOD [ARG], type FIELD TEXT, back, offline, online, wait SECONDS, update, restart [new], quit");
 				continue;
 			}
 			// Real time passes too, so the newsletter's HTTP request to the local server can finish.

@@ -25,7 +25,7 @@ public static class World
 	{
 		// dataPath: an earlier world's persistentDataPath, for a restart on the same device.
 		Host.Reset(dataPath);
-		Application.productName = "Revenge of Shinobi";
+		Application.productName = "Arcade Classic";
 		Application.version = "1.0.0";
 		if (setup != null)
 		{
@@ -205,8 +205,19 @@ public static class World
 	}
 
 	/// <summary>
+	/// The handlers that the prefabs and scenes wire to a button the code can turn off, with that
+	/// button's field.
+	/// </summary>
+	static readonly Dictionary<string, string> ButtonOfHandler = new Dictionary<string, string>
+	{
+		{ "OnBtnSendClicked", "btnSend" }, { "OnButtonThisGameClicked", "productItem" }, { "OnNoAdsButtonClicked", "btnNoAds" },
+		{ "OnBtnSocialClicked", "btnLeader" }, { "OnButtonBuyPremiumClicked", "mBuyFor" },
+	};
+
+	/// <summary>
 	/// Calls a button's handler as its On Click would: on the topmost open dialog that has it,
-	/// else on the scene's objects. Returns false when nothing has it.
+	/// else on the scene's objects; a button that is off takes no tap (reported). Returns false when
+	/// nothing has it.
 	/// </summary>
 	public static bool Tap(string method, string arg = null)
 	{
@@ -227,6 +238,15 @@ public static class World
 			MethodInfo info = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name == method);
 			if (info != null)
 			{
+				FieldInfo field = ButtonOfHandler.TryGetValue(method, out string name) ? target.GetType().GetField(name) : null;
+				object wired = field == null ? null : field.GetValue(target);
+				GameObject go = wired is Component component ? component.gameObject : wired as GameObject;
+				Button button = go == null ? null : go.GetComponentsInChildren<Button>().FirstOrDefault();
+				if (button != null && !button.interactable)
+				{
+					Host.Report("[UI] " + name + " is off: the tap does nothing");
+					return true;
+				}
 				info.Invoke(target, info.GetParameters().Select(p => Argument(p, arg)).ToArray());
 				return true;
 			}
@@ -279,32 +299,56 @@ public static class World
 		System.Text.StringBuilder sb = new System.Text.StringBuilder();
 		sb.AppendLine("scene: " + Host.CurrentScene);
 		BaseGameScene scene = Scene;
-		if (scene != null)
+		if (scene != null && scene.dialogStack.Count == 0)
 		{
-			for (int i = scene.dialogStack.Count - 1; i >= 0; i--)
+			// The scene's own texts, buttons, the alerts that show and the rewind popup while open.
+			DescribeTextsAndButtons(sb, scene, "  ");
+			foreach (FieldInfo field in scene.GetType().GetFields().Where(f => f.Name.StartsWith("alert")))
 			{
-				BaseGameDialog dialog = scene.dialogStack[i];
-				sb.AppendLine("  dialog " + dialog.GetType().Name);
-				foreach (Text text in dialog.GetComponentsInChildren<Text>())
+				if (((GameObject)field.GetValue(scene)).activeInHierarchy)
 				{
-					if (!string.IsNullOrEmpty(text.text))
-					{
-						sb.AppendLine("    " + text.name + ": " + text.text.Replace("\n", " "));
-					}
-				}
-				IEnumerable<string> buttons = dialog.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-					.Where(m => m.Name.StartsWith("On") && m.Name.EndsWith("Clicked")).Select(m => m.Name).Distinct();
-				sb.AppendLine("    buttons: " + string.Join(", ", buttons));
-				foreach (Button button in dialog.GetComponentsInChildren<Button>())
-				{
-					sb.AppendLine("    " + button.name + (button.interactable ? ": on" : ": off"));
+					sb.AppendLine("  " + field.Name + ": shows");
 				}
 			}
+			foreach (DialogRewind rewind in scene.GetComponentsInChildren<DialogRewind>())
+			{
+				if (rewind.m_PopUp.gameObject.activeInHierarchy && rewind.m_PopUp.PlayedState == "Open")
+				{
+					sb.AppendLine("  rewind popup open: OnRewindYes, OnRewindNo");
+				}
+			}
+		}
+		for (int i = scene == null ? -1 : scene.dialogStack.Count - 1; i >= 0; i--)
+		{
+			BaseGameDialog dialog = scene.dialogStack[i];
+			sb.AppendLine("  dialog " + dialog.GetType().Name);
+			IEnumerable<string> buttons = dialog.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+				.Where(m => m.Name.StartsWith("On") && m.Name.EndsWith("Clicked")).Select(m => m.Name).Distinct();
+			DescribeTextsAndButtons(sb, dialog, "    ", "    buttons: " + string.Join(", ", buttons));
 		}
 		foreach (string line in Host.TakeReports())
 		{
 			sb.AppendLine("  " + line);
 		}
 		return sb.ToString();
+	}
+
+	static void DescribeTextsAndButtons(System.Text.StringBuilder sb, Component root, string indent, string handlers = null)
+	{
+		foreach (Text text in root.GetComponentsInChildren<Text>())
+		{
+			if (!string.IsNullOrEmpty(text.text))
+			{
+				sb.AppendLine(indent + text.name + ": " + text.text.Replace("\n", " "));
+			}
+		}
+		if (handlers != null)
+		{
+			sb.AppendLine(handlers);
+		}
+		foreach (Button button in root.GetComponentsInChildren<Button>())
+		{
+			sb.AppendLine(indent + button.name + (button.interactable ? ": on" : ": off"));
+		}
 	}
 }

@@ -68,6 +68,17 @@ public class AccountManager : MonoBehaviour
 
 	private int latestNewsId;
 
+	/// <summary>
+	/// The game server's id of the signed-in player, null while signed out.
+	/// </summary>
+	public string UserId
+	{
+		get
+		{
+			return userId;
+		}
+	}
+
 	public bool IsAuthenticated
 	{
 		get

@@ -3,8 +3,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Puts a game into slot 0 to 2. Opened with "save" (from the pause menu: the running game is
-/// saved, then copied into the slot) or "uploadLocalSave" (the offline local save moves into the
-/// slot).
+/// saved into the slot) or "uploadLocalSave" (the offline local save moves into the slot and is
+/// sent to the cloud).
 /// </summary>
 public class DialogSaveLoad : BaseGameDialog
 {
@@ -24,18 +24,20 @@ public class DialogSaveLoad : BaseGameDialog
 
 	public void OnSlotClicked(int slot)
 	{
-		if (mode == "save" && gameManager.PlayGameScene != null)
+		if (mode == "save")
 		{
+			gameManager.PlayGameScene.saveSlot = slot;
 			gameManager.PlayGameScene.SaveAndCloseWhenCompleted();
 		}
-		byte[] state = GameSave.Instance.Load(GameSave.Instance.GetSlotPath(-1));
-		if (state != null)
+		else
 		{
-			GameSave.Instance.Save(slot, state);
-			if (mode != "save")
+			byte[] state = GameSave.Instance.Load(GameSave.Instance.GetSlotPath(-1));
+			if (state != null)
 			{
+				GameSave.Instance.Save(slot, state);
 				GameSave.Instance.Delete(-1);
 				AccountManager.Instance.HasLocalSaveForReconnect = false;
+				CloudSaveManager.Instance.Upload(slot, state);
 			}
 		}
 		Close(string.Empty, false);

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Push topics of this install: the app version and whether the user pays. There is no push
-/// service here, so each subscription is reported; none is made while push is not allowed.
+/// Push topics of this install, subscribed through Firebase messaging: the app version and
+/// whether the user pays. None is made while push is not allowed.
 /// </summary>
 public static class FirebaseSubscribeTopic
 {
@@ -21,7 +21,7 @@ public static class FirebaseSubscribeTopic
 		if (AgeGatePolicy.IsPushNotificationsAvailable)
 		{
 			PhoenixDebug.Log("FIREBASE SUBSCRIBE TOPIC: " + topic, string.Empty);
-			Host.Report("[Firebase] subscribed to topic " + topic);
+			Firebase.Messaging.FirebaseMessaging.SubscribeAsync(topic);
 		}
 	}
 }

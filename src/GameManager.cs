@@ -56,7 +56,7 @@ public class GameManager : MonoBehaviour
 		}
 	}
 
-	private const string STORE_URL = "https://play.google.com/store/apps/details?id=com.dorbetor.SpaceHarrierII";
+	private const string STORE_URL = "https://store.example.com/apps/details?id=com.example.arcadeclassic";
 
 	private const string key_rate_us_shown = "key_rate_us_shown";
 

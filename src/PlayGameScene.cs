@@ -18,6 +18,15 @@ public class PlayGameScene : BaseGameScene
 	[Inject]
 	private FacebookManager _facebookManager;
 
+	[Inject]
+	private CloudSaveManager _cloudSaveManager;
+
+	/// <summary>
+	/// The slot (0 to 2) this game is saved into: the one it was continued from, else the one its
+	/// first save took; -1 until then.
+	/// </summary>
+	public int saveSlot = -1;
+
 	private DialogPause dialogPause;
 
 	private void Start()
@@ -30,6 +39,13 @@ public class PlayGameScene : BaseGameScene
 		// The chosen path is used once, so a later start over begins without it.
 		string path = string.IsNullOrEmpty(gameManager.LoadFilePath) ? GameSave.Instance.CurFilePath : gameManager.LoadFilePath;
 		gameManager.LoadFilePath = null;
+		for (int i = 0; i < GameSave.SLOT_COUNT; i++)
+		{
+			if (path == GameSave.Instance.GetSlotPath(i))
+			{
+				saveSlot = i;
+			}
+		}
 		if (!string.IsNullOrEmpty(path))
 		{
 			byte[] state = GameSave.Instance.Load(path);
@@ -58,11 +74,34 @@ public class PlayGameScene : BaseGameScene
 	}
 
 	/// <summary>
-	/// Saves the machine state to the local slot (-1), then closes the pause menu.
+	/// Saves the machine state, then closes the pause menu. A paid player's save made offline is the
+	/// local save (slot -1) kept for reconnect; any other goes to saveSlot, first taken from the
+	/// empty or oldest slot, and is sent to the cloud.
 	/// </summary>
 	public void SaveAndCloseWhenCompleted()
 	{
-		GameSave.Instance.Save(-1, phoenixManager.Machine.SaveState());
+		byte[] state = phoenixManager.Machine.SaveState();
+		if (!NetworkManager.Instance.IsConnect && AccountManager.Instance.IsLocalPaidUser)
+		{
+			GameSave.Instance.Save(-1, state);
+			AccountManager.Instance.HasLocalSaveForReconnect = true;
+		}
+		else
+		{
+			if (saveSlot < 0)
+			{
+				saveSlot = 0;
+				for (int i = 1; i < GameSave.SLOT_COUNT; i++)
+				{
+					if (GameSave.Instance.GetSlotModifyTime(i) < GameSave.Instance.GetSlotModifyTime(saveSlot))
+					{
+						saveSlot = i;
+					}
+				}
+			}
+			GameSave.Instance.Save(saveSlot, state);
+			_cloudSaveManager.Upload(saveSlot, state);
+		}
 		if (dialogPause != null)
 		{
 			dialogPause.OnCloseClicked(null);

@@ -53,6 +53,9 @@ public class BootTests
 		Host.Wait(1.5f);
 		Assert.NotNull(World.Top<DialogDorbetorForever>());
 		Assert.False(AgeGateGG.FirstTimeLauchGame);
+		// Push, allowed by the first launch, gets the menu's topics three seconds after its start.
+		Host.Wait(1.6f);
+		Assert.Contains("[Firebase] subscribed to topic free_users", Host.TakeReports());
 		LaterLaunch(true);
 	}
 
@@ -79,18 +82,6 @@ public class BootTests
 		Assert.True(World.Tap("OnBtnStartClicked"));
 		Host.Step();
 		Assert.Equal("Loading", Host.CurrentScene);
-		Assert.DoesNotContain(Host.TakeReports(), line => line.Contains("interstitial shown"));
-	}
-
-	[Fact]
-	public void StartWithASaveOnDiskOpensTheStartGameDialog()
-	{
-		LaterLaunch(true);
-		GameSave.Instance.Save(1, new byte[] { 1 });
-		Assert.True(World.Tap("OnBtnStartClicked"));
-		Host.Wait(1f);
-		Assert.NotNull(World.Top<DialogStartGame>());
-		Assert.Equal("MainMenu", Host.CurrentScene);
 		Assert.DoesNotContain(Host.TakeReports(), line => line.Contains("interstitial shown"));
 	}
 

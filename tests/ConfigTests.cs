@@ -40,7 +40,7 @@ public class ConfigTests
 		GameConfigs.actionModeList.Clear();
 		World.Boot();
 		Assert.True(GameConfigs.configLoaded);
-		Assert.Equal("SpaceHarrierII", GameConfigs.gameKey);
+		Assert.Equal("ArcadeClassic", GameConfigs.gameKey);
 		Assert.Equal(61440u, GameConfigs.hiScoreAddress);
 		Assert.True(GameConfigs.isDecimal);
 		Assert.True(GameConfigs.useDynamicStartButton);
@@ -53,7 +53,7 @@ public class ConfigTests
 		Assert.Equal(new long[] { 86400, 10800, 172800, 259200, 432000, 604800, 1209600 }, Array.ConvertAll(n, d => d.delay));
 		Assert.Equal((9, 30, 0), (n[0].hour, n[0].minute, n[0].second));
 		Assert.Equal((19, 30, 0), (n[5].hour, n[5].minute, n[5].second));
-		Assert.Equal("Revenge of Shinobi", n[1].title);
+		Assert.Equal("Arcade Classic", n[1].title);
 		Assert.False(string.IsNullOrEmpty(n[1].content));
 		Assert.NotEqual("_LOCAL_NOTIFICATION_2", n[1].content);
 	}

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using MyClasses;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class MenuServicesTests
@@ -39,7 +38,7 @@ public class MenuServicesTests
 	}
 
 	[Fact]
-	public void J10_SettingsInvite_SendsTheFacebookInviteWithTheConfiguredLink()
+	public void SettingsInvite_SendsTheFacebookInviteWithTheConfiguredLink()
 	{
 		Menu();
 		World.Tap("OnBtnSettingsClicked");
@@ -50,7 +49,7 @@ public class MenuServicesTests
 	}
 
 	[Fact]
-	public void J11_Leaderboard_SignsInWhenSignedInBefore_ElseAsksFirst_OfflineRetries()
+	public void Leaderboard_SignsInWhenSignedInBefore_ElseAsksFirst_OfflineRetries()
 	{
 		Menu(1, () => PlayerPrefs.SetInt("key_signed_in_before", 1));
 		Host.Online = false;
@@ -71,7 +70,7 @@ public class MenuServicesTests
 	}
 
 	[Fact]
-	public void J12_ContactEmail_SendIsOnOnlyForAnAddressAndAMessage()
+	public void ContactEmail_SendIsOnOnlyForAnAddressAndAMessage()
 	{
 		MainMenuScene scene = Menu();
 		World.Tap("OnBtnEmailClicked");
@@ -92,7 +91,7 @@ public class MenuServicesTests
 	}
 
 	[Fact]
-	public void J13_NewsAndFeedbackPages_ShowLoadAndClose_OfflineRetries()
+	public void NewsAndFeedbackPages_ShowLoadAndClose_OfflineRetries()
 	{
 		MainMenuScene scene = Menu(5, () => DialogSubscribeNews.HideSubscribeDialog = true);
 		Assert.True(scene.alertNews.activeSelf);
@@ -118,7 +117,7 @@ public class MenuServicesTests
 	}
 
 	[Fact]
-	public void J14_Newsletter_SubscribesThenShowsTheServersErrorTitleForADuplicate()
+	public void Newsletter_SubscribesThenShowsTheServersErrorTitleForADuplicate()
 	{
 		MailChimp.MailChimpServer server = new MailChimp.MailChimpServer();
 		Menu(3);
@@ -160,7 +159,7 @@ public class MenuServicesTests
 	}
 
 	[Fact]
-	public void J15_BackKey_AsksBeforeExiting_ClosesTheTopDialog_YesKillsTheProcess()
+	public void BackKey_AsksBeforeExiting_ClosesTheTopDialog_YesKillsTheProcess()
 	{
 		MainMenuScene scene = Menu();
 		Back();
@@ -174,32 +173,7 @@ public class MenuServicesTests
 	}
 
 	[Fact]
-	public void J15_CloudSaveTransfer_PromptsAPaidSignedInPlayerWithALocalSave()
-	{
-		MainMenuScene scene = Menu();
-		ServicesManager.Instance.SignIn(null, false);
-		Host.Wait(0.3f);
-		OnePF.OpenIAB.MarkPaid("RemoveAdsThisGame");
-		scene.purchaseItem("RemoveAdsThisGame");
-		Host.Wait(0.3f);
-		World.Tap("OnConfirmClicked");
-		Host.Wait(0.3f);
-		Assert.True(AccountManager.Instance.IsPaidUser);
-		AccountManager.Instance.HasLocalSaveForReconnect = true;
-		Host.Step();
-		Assert.False(World.Top<Dialog2Buttons>() != null && World.Top<Dialog2Buttons>().txtTitle.text == Key("_DIALOG_TITLE_CONNECTION_DETECTED"));
-		// Only a menu started while signed in prompts.
-		SceneManager.LoadScene("MainMenu");
-		Host.Wait(0.2f);
-		Assert.Equal(Key("_DIALOG_TITLE_CONNECTION_DETECTED"), World.Top<Dialog2Buttons>().txtTitle.text);
-		World.Tap("OnYesClicked");
-		Assert.Equal(Key("_DIALOG_TITLE_UPLOAD_LOCAL_SAVE"), World.Top<DialogSaveLoad>().txtTitle.text);
-		Host.Wait(0.5f);
-		Assert.IsType<DialogSaveLoad>(World.Scene.dialogStack.Last());
-	}
-
-	[Fact]
-	public void J15_NewVersion_FlaggedOnlyWhenTheServersIsHigher_PromptOpensTheStore_BackQuits()
+	public void NewVersion_FlaggedOnlyWhenTheServersIsHigher_PromptOpensTheStore_BackQuits()
 	{
 		Menu();
 		CaldeZa.PhoenixSDK.NewestClientVersion = GameConfigs.GameClientVersion;
@@ -213,7 +187,7 @@ public class MenuServicesTests
 		Assert.Equal(1, PlayerPrefs.GetInt(GameConfigs.KEY_IS_NEW_VERSION_AVAILABLE, 0));
 		Assert.Equal(Key("_DIALOG_TITLE_NEW_VERSION"), World.Top<DialogConfirmation>().txtTitle.text);
 		World.Tap("OnConfirmClicked");
-		Assert.True(Reported("[Application] open URL https://play.google.com/"));
+		Assert.True(Reported("[Application] open URL https://store.example.com/"));
 		Host.Wait(0.2f);
 		Assert.NotNull(World.Top<DialogConfirmation>());
 		Back();

@@ -64,7 +64,7 @@ public class PlaySceneTests
 		pause.OnSaveClicked();
 		pause.OnSaveClicked();
 		Assert.Equal(1, Count("state saved"));
-		Assert.NotNull(GameSave.Instance.Load(GameSave.Instance.GetSlotPath(-1)));
+		Assert.NotEqual(0, GameSave.Instance.GetSlotModifyTime(0));
 		Assert.True(scene.IsForeground);
 		Assert.False(scene.phoenixManager.Machine.Paused);
 		Host.Wait(0.9f);
@@ -75,40 +75,120 @@ public class PlaySceneTests
 		Assert.Equal(1, Count("state saved"));
 	}
 
-	[Fact]
-	public void SaveWhileSyncing_WaitsThenSavesOrOffersRetryAndSaveDialog()
+	// A signed-in player who bought the one-game item, then started a game.
+	static PlayGameScene PaidPlay()
 	{
-		PlayGameScene scene = Play();
-		AccountManager account = AccountManager.Instance;
-		DialogPause pause = Pause(scene);
-		// Success: the wait ends when syncing ends, then the save runs.
-		account.IsSaveSyncing = true;
-		pause.OnSaveClicked();
-		Assert.Equal(LoadKey("_DIALOG_SAVE_SYNCING"), World.Top<DialogLoading>().txtTitle.text);
-		Host.Wait(1f);
-		Assert.Equal(0, Count("state saved"));
-		account.IsSaveSyncing = false;
+		World.Boot(() => AgeGateGG.FirstTimeLauchGame = false);
+		Host.Wait(1.5f);
+		ServicesManager.Instance.SignIn(null, false);
+		Host.Wait(0.5f);
+		OnePF.OpenIAB.MarkPaid(IAPManager.SKU_REMOVE_ADS_THIS_GAME);
+		foreach (string button in new[] { "OnNoAdsButtonClicked", "OnButtonThisGameClicked", "OnConfirmClicked", "OnConfirmClicked", "OnBtnStartClicked" })
+		{
+			Assert.True(World.Tap(button), button);
+			Host.Wait(0.5f);
+		}
+		Assert.True(AccountManager.Instance.IsPaidUser);
+		Host.TakeReports();
+		return (PlayGameScene)World.Scene;
+	}
+
+	static void SaveFromPause()
+	{
+		World.Tap("OnPauseClicked");
+		World.Tap("OnSaveClicked");
+	}
+
+	static void BackToMenu()
+	{
+		World.Tap("OnPauseClicked");
+		World.Tap("OnMainClicked");
+		Host.Wait(0.5f);
+	}
+
+	[Fact]
+	public void FreeSaveOffline_IsOfferedByTheNextStart_ContinueRestoresIt()
+	{
+		World.Boot(() => AgeGateGG.FirstTimeLauchGame = false);
+		Host.Online = false;
+		World.Tap("OnBtnStartClicked");
 		Host.Step();
+		((PlayGameScene)World.Scene).phoenixManager.Machine.RAM[7] = 42;
+		SaveFromPause();
+		BackToMenu();
+		World.Tap("OnBtnStartClicked");
+		Assert.NotNull(World.Top<DialogStartGame>());
+		World.Tap("OnContinueClicked", "0");
+		Host.Step();
+		Assert.Equal(42, ((PlayGameScene)World.Scene).phoenixManager.Machine.RAM[7]);
+	}
+
+	[Fact]
+	public void PaidSaveOffline_IsResumedAtStart_ThenMovedToASlotAndTheCloudOnceOnline()
+	{
+		PlayGameScene scene = PaidPlay();
+		scene.phoenixManager.Machine.RAM[7] = 42;
+		Host.Online = false;
+		SaveFromPause();
+		Assert.Equal(0, GameSave.Instance.CountSave);
+		BackToMenu();
+		World.Tap("OnBtnStartClicked");
+		Assert.Equal(LoadKey("_DIALOG_TITLE_HAVE_LOCAL_SAVE_NO_INTERNET"), World.Top<Dialog2Buttons>().txtTitle.text);
+		World.Tap("OnYesClicked");
+		Host.Step();
+		Assert.Equal(42, ((PlayGameScene)World.Scene).phoenixManager.Machine.RAM[7]);
+		// Resuming used the local save up; a new one made offline is offered for upload once online.
+		SaveFromPause();
+		BackToMenu();
+		Assert.True(World.Scene.IsForeground);
+		Host.Online = true;
+		Host.Step();
+		Assert.Equal(LoadKey("_DIALOG_TITLE_CONNECTION_DETECTED"), World.Top<Dialog2Buttons>().txtTitle.text);
+		World.Tap("OnYesClicked");
+		World.Tap("OnSlotClicked", "1");
+		Host.Wait(2.5f);
+		Assert.Equal(1, Count("slot 1: 65536 bytes kept"));
+		Assert.NotEqual(0, GameSave.Instance.GetSlotModifyTime(1));
+		Assert.Null(GameSave.Instance.Load(GameSave.Instance.GetSlotPath(-1)));
+		Assert.True(World.Scene.IsForeground);
+	}
+
+	[Fact]
+	public void SaveDuringACloudSync_WaitsThenSaves_OrOffersRetryAndTheSaveDialog_OfflineIsAnError()
+	{
+		PaidPlay();
+		// A save tapped while the first one uploads waits for the server's answer, then saves.
+		SaveFromPause();
 		Assert.Equal(1, Count("state saved"));
-		Assert.True(scene.IsForeground);
-		// Timeout after 15 s: "try again" waits again, "continue" opens the save dialog.
-		pause = Pause(scene);
-		account.IsSaveSyncing = true;
-		pause.OnSaveClicked();
+		SaveFromPause();
+		Assert.Equal(LoadKey("_DIALOG_SAVE_SYNCING"), World.Top<DialogLoading>().txtTitle.text);
+		Host.Wait(1.5f);
+		Assert.Equal(0, Count("state saved"));
+		Host.Wait(0.6f);
+		Assert.Equal(1, Count("state saved"));
+		Assert.True(World.Scene.IsForeground);
+		// An upload slower than 15 s: "try again" waits again, "continue" opens the save dialog.
+		CaldeZa.PhoenixSDK.SaveUploadSeconds = 40f;
+		// The retried save's own upload ends first.
+		Host.Wait(2.5f);
+		SaveFromPause();
+		SaveFromPause();
 		Host.Wait(14.5f, 0.5f);
 		Assert.NotNull(World.Top<DialogLoading>());
 		Host.Wait(1f, 0.5f);
 		Assert.Equal(LoadKey("_DIALOG_TITLE_SAVE_SYNCING_TIMEOUT"), World.Top<Dialog2Buttons>().txtTitle.text);
-		World.Top<Dialog2Buttons>().OnYesClicked();
+		World.Tap("OnYesClicked");
 		Assert.NotNull(World.Top<DialogLoading>());
 		Host.Wait(15.5f, 0.5f);
-		World.Top<Dialog2Buttons>().OnNoClicked();
-		Assert.False(account.IsSaveSyncing);
+		World.Tap("OnNoClicked");
 		Assert.Equal(LoadKey("_DIALOG_TITLE_SAVE_GAME"), World.Top<DialogSaveLoad>().txtTitle.text);
-		World.Top<DialogSaveLoad>().OnCloseClicked();
+		Host.TakeReports();
+		World.Tap("OnSlotClicked", "2");
+		Assert.Equal(1, Count("state saved"));
+		Assert.NotEqual(0, GameSave.Instance.GetSlotModifyTime(2));
+		Assert.True(World.Scene.IsForeground);
 		// Error: the connection drops while waiting.
-		account.IsSaveSyncing = true;
-		pause.OnSaveClicked();
+		SaveFromPause();
 		Host.Online = false;
 		Host.Step();
 		Assert.Equal(LoadKey("_DIALOG_TITLE_SAVE_SYNCING_ERROR"), World.Top<Dialog2Buttons>().txtTitle.text);

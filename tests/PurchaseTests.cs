@@ -57,7 +57,7 @@ public class PurchaseTests
 	}
 
 	[Fact]
-	public void J7_NoAdsButtonBuysThisGameAndUpgradesRole()
+	public void NoAdsButtonBuysThisGameAndUpgradesRole()
 	{
 		Launch(true);
 		Tap("OnButtonFreePlayClicked");
@@ -73,7 +73,7 @@ public class PurchaseTests
 	}
 
 	[Fact]
-	public void J8_PremiumOfferPriceHintSignInRestoreAndBuy()
+	public void PremiumOfferPriceHintSignInRestoreAndBuy()
 	{
 		Launch(true);
 		DialogDorbetorForever offer = World.Top<DialogDorbetorForever>();
@@ -100,7 +100,7 @@ public class PurchaseTests
 	}
 
 	[Fact]
-	public void J9_StoreMapsSkusReadsPricesAndConsumesItemOfAnotherPlayer()
+	public void StoreMapsSkusReadsPricesAndConsumesItemOfAnotherPlayer()
 	{
 		Launch();
 		string reports = string.Join("\n", Host.TakeReports());
@@ -146,10 +146,10 @@ public class PurchaseTests
 		Launch();
 		Buy(IAPManager.SKU_REMOVE_ADS_THIS_GAME, "OnButtonThisGameClicked");
 		Launch(false, Application.persistentDataPath);
-		bool signedIn = false;
-		Acc.SignIn("player-2", ok => signedIn = ok);
+		// Another player signs in on this device; the menu refreshes for that player's role.
+		Acc.SignIn("player-2", ServicesManager.Instance.SelfSignInCallBack);
 		Host.Wait(0.5f);
-		Assert.True(signedIn);
+		Assert.True(Acc.IsAuthenticated);
 		Assert.False(Acc.IsPaidUser);
 		// This start's inventory lists the item: it is reported bought at once, same order, same payment.
 		Tap("OnNoAdsButtonClicked");

@@ -1,7 +1,8 @@
 // Stand-in for CaldeZa's Phoenix SDK, the client of the maker's game server (a component on
 // GameCore; plain stand-in). The server keeps players (role, age, region), the game's info
-// (title, premium price, news, newest client version) and the payments it verified. It grants a
-// role only for a purchase the billing stand-in recorded as paid. Replies come on a later frame.
+// (title, premium price, news, newest client version), the payments it verified and each
+// player's cloud saves. It grants a role only for a purchase the billing stand-in recorded as
+// paid. Replies come on a later frame; a save upload takes SaveUploadSeconds.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -49,6 +50,8 @@ namespace CaldeZa
 			public readonly Dictionary<string, PhoenixUser> users = new Dictionary<string, PhoenixUser>();
 			public readonly Dictionary<string, Payment> payments = new Dictionary<string, Payment>();
 			public readonly Dictionary<string, string> paymentOfOrder = new Dictionary<string, string>();
+			public readonly Dictionary<string, byte[]> saves = new Dictionary<string, byte[]>();
+			public float saveUploadSeconds = 2f;
 		}
 
 		// One server per host world: kept across a restart on the same device, empty in a new world.
@@ -59,6 +62,13 @@ namespace CaldeZa
 		{
 			get { return Data.newestClientVersion; }
 			set { Data.newestClientVersion = value; }
+		}
+
+		/// <summary>How long a save upload takes before the server answers.</summary>
+		public static float SaveUploadSeconds
+		{
+			get { return Data.saveUploadSeconds; }
+			set { Data.saveUploadSeconds = value; }
 		}
 
 		private static bool Offline
@@ -79,7 +89,7 @@ namespace CaldeZa
 					premiumPrice = s.premiumPrice,
 					newsId = s.newsId,
 					newestClientVersion = s.newestClientVersion,
-					newVersionUrl = "https://play.google.com/store/apps/details?id=com.dorbetor.SpaceHarrierII"
+					newVersionUrl = "https://store.example.com/apps/details?id=com.example.arcadeclassic"
 				});
 			});
 		}
@@ -130,6 +140,23 @@ namespace CaldeZa
 				Host.Report("[PhoenixSDK] verify payment " + sku + " " + orderId + " " + currencyCode + ": \"" + answer + "\"");
 				callback(answer);
 			});
+		}
+
+		/// <summary>Keeps the player's save of a slot; answers false when offline or the player is unknown.</summary>
+		public void UploadSave(string userId, int slot, byte[] data, Action<bool> callback)
+		{
+			Server s = Data;
+			byte[] copy = (byte[])data.Clone();
+			Host.Post(delegate
+			{
+				bool kept = !Offline && userId != null && s.users.ContainsKey(userId);
+				if (kept)
+				{
+					s.saves[userId + "/" + slot] = copy;
+				}
+				Host.Report("[PhoenixSDK] save upload " + userId + " slot " + slot + (kept ? ": " + copy.Length + " bytes kept" : " failed"));
+				callback(kept);
+			}, s.saveUploadSeconds);
 		}
 
 		/// <summary>
