@@ -870,6 +870,7 @@ public class AdsManager : MonoBehaviour
         switch (adFormat) {
             case global::FyberPlugin.AdFormat.REWARDED_VIDEO:
                 this.fyberRewardVideoAd = null;
+                this.isFyberRewardVideoAvailable = false;
 
                 if (this.dialogLoading != null) {
                     string title = MyLocalizationManager.LoadKey("_DIALOG_ADS_LOADING_FAILED");
@@ -877,6 +878,7 @@ public class AdsManager : MonoBehaviour
                     this.dialogLoading.txtTitle.text = title;
                     this.dialogLoading.txtButtonDone.text = button;
                     this.dialogLoading.SetActiveButton(true);
+                    this.dialogLoading.loadingCancelAction -= OnFyberAdCloseAfterLoadingFailed;
                     this.dialogLoading.loadingCancelAction += OnFyberAdCloseAfterLoadingFailed;
                 }
 
@@ -899,6 +901,7 @@ public class AdsManager : MonoBehaviour
             this.dialogLoading.txtTitle.text = title;
             this.dialogLoading.txtButtonDone.text = button;
             this.dialogLoading.SetActiveButton(true);
+            this.dialogLoading.loadingCancelAction -= OnFyberAdCloseAfterLoadingFailed;
             this.dialogLoading.loadingCancelAction += OnFyberAdCloseAfterLoadingFailed;
         }
 
@@ -931,12 +934,12 @@ public class AdsManager : MonoBehaviour
 
         switch (result.AdFormat) {
             case global::FyberPlugin.AdFormat.REWARDED_VIDEO:
+                if (this.dialogLoading != null) {
+                    this.dialogLoading.OnCloseClicked();
+                }
+
                 if (result.Message == "CLOSE_FINISHED") {
                     PhoenixDebug.Log("#ADS - FYBER - RECIEVE REWARD");
-
-                    if (this.dialogLoading != null) {
-                        this.dialogLoading.OnCloseClicked();
-                    }
 
                     if (this.onActionRewardedVideoFyberReceivedRewardEvent != null) {
                         onActionRewardedVideoFyberReceivedRewardEvent("REWARDED_VIDEO");
@@ -960,6 +963,7 @@ public class AdsManager : MonoBehaviour
                 this.dialogLoading.txtTitle.text = title;
                 this.dialogLoading.txtButtonDone.text = button;
                 this.dialogLoading.SetActiveButton(true);
+                this.dialogLoading.loadingCancelAction -= OnFyberAdCloseAfterLoadingFailed;
                 this.dialogLoading.loadingCancelAction += OnFyberAdCloseAfterLoadingFailed;
             }
         }

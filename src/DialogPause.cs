@@ -189,6 +189,7 @@ public class DialogPause : BaseGameDialog
         {
             HideNativeBanner();
 		}
+		_adManager.onActionBannerLoadedEvent -= onActionBannerLoadedEvent;
 		// Preloads an ad for the next time the menu opens.
 		LoadNativeBanner();
 	}

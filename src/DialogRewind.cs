@@ -83,8 +83,9 @@ public class DialogRewind : MonoBehaviour
     {
         if (m_adManager)
         {
-            // Subscribes before showing the video. The handler removes itself, so one reward
-            // resets the countdown once.
+            // Subscribes once before showing the video. The handler removes itself, so one reward
+            // resets the countdown once; OnDestroy removes it when no reward came.
+            m_adManager.onActionRewardedVideoFyberReceivedRewardEvent -= onActionRewardedVideoFyberReceivedRewardEvent;
             m_adManager.onActionRewardedVideoFyberReceivedRewardEvent += onActionRewardedVideoFyberReceivedRewardEvent;
             m_adManager.LoadFyberRewardVideoInForeground();
         }
@@ -105,6 +106,14 @@ public class DialogRewind : MonoBehaviour
         if (m_phoenixManager)
         {
             m_phoenixManager.ResumeGame();
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (m_adManager)
+        {
+            m_adManager.onActionRewardedVideoFyberReceivedRewardEvent -= onActionRewardedVideoFyberReceivedRewardEvent;
         }
     }
 }

@@ -1222,9 +1222,17 @@ public class MainMenuScene : BaseGameScene
 		}
 		else
 		{
-			// The error body is read as a MailChimpResult and its title is shown in the dialog.
-			MailChimpResult mailChimpResult = JsonUtility.FromJson<MailChimpResult>(www.text);
-			dialogSubscribe.txtError.text = mailChimpResult.title;
+			// The error body is read as a MailChimpResult and its title is shown in the dialog; a
+			// body that is none (a network error) shows the error itself.
+			MailChimpResult mailChimpResult = null;
+			try
+			{
+				mailChimpResult = JsonUtility.FromJson<MailChimpResult>(www.text);
+			}
+			catch (System.Exception)
+			{
+			}
+			dialogSubscribe.txtError.text = (mailChimpResult != null) ? mailChimpResult.title : www.error;
 			PhoenixDebug.Log(www.error, string.Empty);
 			PhoenixDebug.Log(www.text, string.Empty);
 		}
@@ -1268,11 +1276,12 @@ public class MainMenuScene : BaseGameScene
 	}
 
 	/// <summary>
-	/// The banner is hidden whenever the menu is disabled.
+	/// The banner is hidden, and its pending load no longer shows it, whenever the menu is disabled.
 	/// </summary>
 	private void OnDisable()
 	{
 		isShowingNativeBanner = false;
 		_adManager.ShowNativeAd(AdsManager.NATIVE_ADS_MAIN_MENU_INDEX, false);
+		_adManager.onActionBannerLoadedEvent -= onActionBannerLoadedEvent;
 	}
 }

@@ -137,5 +137,14 @@ public class AdsTests
 		Assert.Equal(1, rewards);
 		Assert.False(Ads.IsShowingFyberRewardVideo);
 		Assert.Null(World.Top<DialogLoading>());
+		// A slow offline answer: the load times out, then fails too; OK still rewards once.
+		rewards = 0;
+		Host.Online = false;
+		FyberPlugin.RewardedVideoRequester.AnswerSeconds = 11f;
+		Ads.LoadFyberRewardVideoInForeground();
+		Host.Wait(12f);
+		Assert.Equal(K("_DIALOG_ADS_LOADING_FAILED"), World.Top<DialogLoading>().txtTitle.text);
+		Assert.True(World.Tap("OnButtonClicked"));
+		Assert.Equal(1, rewards);
 	}
 }

@@ -207,10 +207,32 @@ public class PlaySceneTests
 		Host.Step();
 		Assert.True(scene.IsForeground);
 		Assert.True(scene.phoenixManager.Machine.FrameCount > frame);
+		// A refresh whose ad failed offline leaves no handler behind the closed menu: the ad
+		// preloaded at resume is not shown in the game.
+		pause = Pause(scene);
+		Host.Online = false;
+		Host.Wait(10.1f);
+		Host.Online = true;
+		pause.OnResumeClicked();
+		Host.Wait(0.5f);
+		Assert.Equal(0, Count("index 1 shown"));
 		Pause(scene).OnMainClicked();
 		Host.Step();
 		Assert.Equal("MainMenu", Host.CurrentScene);
 		Assert.IsType<MainMenuScene>(World.Scene);
+		// Nor behind the menu left after its refresh failed offline: the pause menu shows its ad.
+		Host.Online = false;
+		Host.Wait(10.1f);
+		World.Tap("OnButtonFreePlayClicked");
+		World.Tap("OnBtnStartClicked");
+		Host.Online = true;
+		Host.Step();
+		Assert.Equal("Loading", Host.CurrentScene);
+		Pause((PlayGameScene)World.Scene);
+		Host.Wait(1f);
+		Host.TakeReports();
+		Host.Wait(9.5f);
+		Assert.Equal(1, Count("index 1 shown"));
 	}
 
 	[Fact]
@@ -267,6 +289,14 @@ public class PlaySceneTests
 		rewind.OnClick();
 		Assert.True(scene.phoenixManager.Machine.Paused);
 		Assert.Equal("Open", rewind.m_PopUp.PlayedState);
+		// A video closed early gives no reward, but its loading dialog closes.
+		FyberPlugin.Ad.WatchedToEnd = false;
+		rewind.OnRewindYes();
+		Host.Wait(2f);
+		Assert.True(scene.IsForeground);
+		Assert.Equal("Open", rewind.m_PopUp.PlayedState);
+		Assert.Equal("time\nrewind", rewind.m_TextCooldown.text);
+		FyberPlugin.Ad.WatchedToEnd = true;
 		rewind.OnRewindYes();
 		Host.Wait(2f);
 		Assert.Equal("Close", rewind.m_PopUp.PlayedState);

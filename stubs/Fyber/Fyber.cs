@@ -1,4 +1,5 @@
-// Stand-in for the Fyber Unity SDK (rewarded-video ad network; plain stand-in).
+// Stand-in for the Fyber Unity SDK (rewarded-video ad network; plain stand-in). A test may make
+// the network answer late (AnswerSeconds) or the player close a video early (WatchedToEnd).
 using System;
 using UnityEngine;
 
@@ -70,9 +71,23 @@ namespace FyberPlugin
 		public string Message { get; internal set; }
 	}
 
-	// A loaded ad plays once: started, then finished watched.
+	// The network as this device reaches it.
+	internal class Network
+	{
+		public float answerSeconds;
+		public bool closedEarly;
+	}
+
+	// A loaded ad plays once: started, then finished watched or closed early.
 	public class Ad
 	{
+		/// <summary>Whether the player watches a rewarded video to its end.</summary>
+		public static bool WatchedToEnd
+		{
+			get { return !Host.Device<Network>().closedEarly; }
+			set { Host.Device<Network>().closedEarly = !value; }
+		}
+
 		bool used;
 		internal bool notifyUser;
 		public AdFormat AdFormat { get; internal set; }
@@ -89,13 +104,20 @@ namespace FyberPlugin
 			Host.Post(() =>
 			{
 				FyberCallback.AdStarted?.Invoke(this);
-				Host.Post(() => FyberCallback.AdFinished?.Invoke(new AdResult { AdFormat = AdFormat, Message = "CLOSE_FINISHED" }));
+				Host.Post(() => FyberCallback.AdFinished?.Invoke(new AdResult { AdFormat = AdFormat, Message = WatchedToEnd ? "CLOSE_FINISHED" : "CLOSE_ABORTED" }));
 			});
 		}
 	}
 
 	public class RewardedVideoRequester
 	{
+		/// <summary>How long the network takes to answer a request.</summary>
+		public static float AnswerSeconds
+		{
+			get { return Host.Device<Network>().answerSeconds; }
+			set { Host.Device<Network>().answerSeconds = value; }
+		}
+
 		bool notifyUser;
 
 		public static RewardedVideoRequester Create()
@@ -115,11 +137,11 @@ namespace FyberPlugin
 			Host.Report("[Fyber] rewarded video " + (error == null ? "loaded" : "request failed: " + error));
 			if (error != null)
 			{
-				Host.Post(() => FyberCallback.RequestFail?.Invoke(new RequestError(error)));
+				Host.Post(() => FyberCallback.RequestFail?.Invoke(new RequestError(error)), AnswerSeconds);
 				return;
 			}
 			Ad ad = new Ad { AdFormat = AdFormat.REWARDED_VIDEO, notifyUser = notifyUser };
-			Host.Post(() => FyberCallback.AdAvailable?.Invoke(ad));
+			Host.Post(() => FyberCallback.AdAvailable?.Invoke(ad), AnswerSeconds);
 		}
 	}
 }
