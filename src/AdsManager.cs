@@ -77,7 +77,7 @@ public class AdsManager : MonoBehaviour
             if (!this.isAdsManagerInited) {
                 return false;
             }
-            return (this.fyberRewardVideoAd != null) ? true : false;
+            return this.fyberRewardVideoAd != null;
         }
     }
 
@@ -154,10 +154,7 @@ public class AdsManager : MonoBehaviour
         AppsFlyer.setAppsFlyerKey("YOUR_APPSFLYER_DEV_KEY");
         AppsFlyer.setIsDebug(false);
 
-        string android_bundle = string.Empty;
-
-        android_bundle = "com.dorbetor.SpaceHarrierII";
-        AppsFlyer.setAppID(android_bundle);
+        AppsFlyer.setAppID("com.dorbetor.SpaceHarrierII");
         /*** APPSFLYER ***/
 
         #region NATIVE ADS
@@ -218,10 +215,9 @@ public class AdsManager : MonoBehaviour
         FyberCallback.AdFinished += OnFyberAdFinished; /* AdResult result */
 
         // Fyber settings and start
-        FyberPlugin.Settings fyberSettings =
-            Fyber.With(Configuration.FyberAppId)
-                 .WithSecurityToken(Configuration.FyberSecurityToken)
-                 .Start();
+        Fyber.With(Configuration.FyberAppId)
+             .WithSecurityToken(Configuration.FyberSecurityToken)
+             .Start();
 
         // Enable Fyber Logging
         FyberLogger.EnableLogging(false);
@@ -437,7 +433,7 @@ public class AdsManager : MonoBehaviour
         LoadInterstitialInBackground();
 
         /* Reset sounds */
-        if ((bool)this.gameManager.PlayGameScene) {
+        if (this.gameManager.PlayGameScene) {
             this.gameManager.PlayGameScene.SetMusicVolume(1.0f);
         }
 
@@ -457,7 +453,7 @@ public class AdsManager : MonoBehaviour
         this.isInterstitialShowing = true;
         this.isInterstitialAvailable = false;
 
-        if ((bool)this.gameManager.PlayGameScene) {
+        if (this.gameManager.PlayGameScene) {
             this.gameManager.PlayGameScene.SetMusicVolume(0.0f);
         }
     }
@@ -502,7 +498,7 @@ public class AdsManager : MonoBehaviour
     #endregion
 
     void ResetInterstitialAdConfirmationFlags() {
-        if ((bool)this.gameManager.MainMenuScene) {
+        if (this.gameManager.MainMenuScene) {
             this.gameManager.MainMenuScene.hasNewGameWatchAdConfirmed = false;
             this.gameManager.MainMenuScene.hasAdWatchConfirmed = false;
             this.gameManager.MainMenuScene.hasAdWatchDialogShown = false;
@@ -848,7 +844,7 @@ public class AdsManager : MonoBehaviour
         CancelInvoke("TimeoutFyberRewardVideoLoad");
         PhoenixDebug.Log("#ADS - FYBER - AD AVAILABLE");
         switch (ad.AdFormat) {
-            case global::FyberPlugin.AdFormat.REWARDED_VIDEO:
+            case AdFormat.REWARDED_VIDEO:
                 this.fyberRewardVideoAd = ad;
                 this.isFyberRewardVideoAvailable = true;
 
@@ -868,7 +864,7 @@ public class AdsManager : MonoBehaviour
         PhoenixDebug.Log("#ADS - FYBER - AD NOT AVAILABLE");
 
         switch (adFormat) {
-            case global::FyberPlugin.AdFormat.REWARDED_VIDEO:
+            case AdFormat.REWARDED_VIDEO:
                 this.fyberRewardVideoAd = null;
                 this.isFyberRewardVideoAvailable = false;
 
@@ -914,7 +910,7 @@ public class AdsManager : MonoBehaviour
     void OnFyberAdStarted(Ad ad) {
         PhoenixDebug.Log("#ADS - FYBER - AD STARTED");
         switch (ad.AdFormat) {
-            case global::FyberPlugin.AdFormat.REWARDED_VIDEO:
+            case AdFormat.REWARDED_VIDEO:
                 this.fyberRewardVideoAd = null;
                 break;
         }
@@ -933,7 +929,7 @@ public class AdsManager : MonoBehaviour
         PhoenixDebug.Log("#ADS - FYBER - AD FINISHED");
 
         switch (result.AdFormat) {
-            case global::FyberPlugin.AdFormat.REWARDED_VIDEO:
+            case AdFormat.REWARDED_VIDEO:
                 if (this.dialogLoading != null) {
                     this.dialogLoading.OnCloseClicked();
                 }

@@ -319,7 +319,7 @@ public class DialogPause : BaseGameDialog
     {
         // Continuing clears the syncing flag, so the save dialog opens without waiting again.
         AccountManager.Instance.IsSaveSyncing = false;
-        DialogSaveLoad dialogSave = (DialogSaveLoad)gameManager.DIALOG_OPENER.OpenDialog(prefabDialogSave, "save");
+        gameManager.DIALOG_OPENER.OpenDialog(prefabDialogSave, "save");
     }
 
     private void _OnSaveSyncSuccess()

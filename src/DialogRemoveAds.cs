@@ -45,7 +45,7 @@ public class DialogRemoveAds : BaseGameDialog {
 	}
 
 	public void OnButtonHintClicked() {
-		BaseGameDialog dialog = this.gameManager.DIALOG_OPENER.OpenDialog(prefabRemoveAdsDescDialog, null);
+		this.gameManager.DIALOG_OPENER.OpenDialog(prefabRemoveAdsDescDialog, null);
 	}
 
 	private void InitItems() 

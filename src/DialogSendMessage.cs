@@ -65,7 +65,7 @@ public class DialogSendMessage : BaseGameDialog {
         {
 			// Reads the field, not the value argument. Any non-empty text containing "@" counts as
 			// valid, e.g. "a@".
-			if (inputEmail.text.Equals(String.Empty) || inputEmail.text.Equals(string.Empty) || !inputEmail.text.Contains("@"))
+			if (inputEmail.text.Equals(string.Empty) || !inputEmail.text.Contains("@"))
 			{
 				isEmailValid = false;
 			}
@@ -81,7 +81,7 @@ public class DialogSendMessage : BaseGameDialog {
     {
 		if (inputMessage != null)
 		{
-			if (inputMessage.text.Equals(String.Empty) || inputMessage.text.Equals(string.Empty))
+			if (inputMessage.text.Equals(string.Empty))
 			{
 				isMessageValid = false;
 			}

@@ -375,7 +375,7 @@ public class MainMenuScene : BaseGameScene
 
 	private void onClickSyncSave(string data)
 	{
-		DialogSaveLoad dialogSaveLoad = (DialogSaveLoad)gameManager.DIALOG_OPENER.OpenDialog(prefabSaveLoad, "uploadLocalSave");
+		gameManager.DIALOG_OPENER.OpenDialog(prefabSaveLoad, "uploadLocalSave");
 	}
 
 	/// <summary>
@@ -443,8 +443,6 @@ public class MainMenuScene : BaseGameScene
 
 	private void DisplayDebugText()
 	{
-		string country = AccountManager.Instance.Country;
-		string language = AccountManager.Instance.Language;
 		GameObject gameObject = GameObject.Find("ButtonStart");
 		foreach (Transform item in gameObject.transform)
 		{
@@ -477,7 +475,7 @@ public class MainMenuScene : BaseGameScene
 	public void OnBtnEmailClicked()
 	{
 		_analyticsManager.EmulationBoot();
-		DialogSendMessage dialogSendMessage = (DialogSendMessage)gameManager.DIALOG_OPENER.OpenDialog(prefabEmail, null);
+		gameManager.DIALOG_OPENER.OpenDialog(prefabEmail, null);
 	}
 
 	/// <summary>
@@ -554,7 +552,7 @@ public class MainMenuScene : BaseGameScene
 			gameManager.DIALOG_OPENER.OpenDialog(prefabStartGame, null);
 			for (int i = 0; i <= 2; i++)
 			{
-				long slotModifyTime = GameSave.Instance.GetSlotModifyTime(i);
+				GameSave.Instance.GetSlotModifyTime(i);
 			}
 		}
 		else if (!NetworkManager.Instance.IsConnect || AccountManager.Instance.IsNoAdsVersion || AccountManager.Instance.IsUnderAge || skipShowingAd)
