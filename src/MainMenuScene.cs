@@ -314,11 +314,11 @@ public class MainMenuScene : BaseGameScene
 			}
 			else if (IsForeground)
 			{
-				string data = MyLocalizationManager.LoadKey("_DIALOG_TITLE_EXIT_GAME");
+				string title = MyLocalizationManager.LoadKey("_DIALOG_TITLE_EXIT_GAME");
 				string content = MyLocalizationManager.LoadKey("_DIALOG_CONTENT_EXIT_GAME");
 				string yesButtonLabel = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_YES");
 				string noButtonLabel = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_NO");
-				gameManager.CreateYesNoDialog(string.Empty, data, content, yesButtonLabel, noButtonLabel, onClickExit, null);
+				gameManager.CreateYesNoDialog(string.Empty, title, content, yesButtonLabel, noButtonLabel, onClickExit, null);
 			}
 			else
 			{
@@ -331,10 +331,10 @@ public class MainMenuScene : BaseGameScene
 			// frame.
 			_accManager.IsReadyToPromptForCloudSaveTransfer = false;
 			string title = MyLocalizationManager.LoadKey("_DIALOG_TITLE_CONNECTION_DETECTED");
-			string content2 = MyLocalizationManager.LoadKey("_DIALOG_CONTENT_CONNECTION_DETECTED");
-			string yesButtonLabel2 = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_OK");
-			string noButtonLabel2 = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_CANCEL");
-			gameManager.CreateYesNoDialog(string.Empty, title, content2, yesButtonLabel2, noButtonLabel2, onClickSyncSave, null);
+			string content = MyLocalizationManager.LoadKey("_DIALOG_CONTENT_CONNECTION_DETECTED");
+			string yesButtonLabel = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_OK");
+			string noButtonLabel = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_CANCEL");
+			gameManager.CreateYesNoDialog(string.Empty, title, content, yesButtonLabel, noButtonLabel, onClickSyncSave, null);
 		}
 		// The leaderboard button is rebuilt only when social availability changes.
 		if (isLastSocialAvailable != AgeGatePolicy.IsSocialNetworksAvailable)
@@ -360,16 +360,16 @@ public class MainMenuScene : BaseGameScene
 	/// </summary>
 	private void onClickExit(string data)
 	{
-		AndroidJavaObject androidJavaObject = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
-		androidJavaObject.Call<bool>("moveTaskToBack", new object[1]
+		AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
+		activity.Call<bool>("moveTaskToBack", new object[1]
 		{
 			true
 		});
-		AndroidJavaObject androidJavaObject2 = new AndroidJavaClass("android.os.Process");
-		int num = androidJavaObject2.CallStatic<int>("myPid", new object[0]);
-		androidJavaObject2.CallStatic("killProcess", new object[1]
+		AndroidJavaObject process = new AndroidJavaClass("android.os.Process");
+		int pid = process.CallStatic<int>("myPid", new object[0]);
+		process.CallStatic("killProcess", new object[1]
 		{
-			num
+			pid
 		});
 	}
 
@@ -419,7 +419,7 @@ public class MainMenuScene : BaseGameScene
 		DialogSettings dialogSettings = (DialogSettings)gameManager.DIALOG_OPENER.OpenDialog(prefabSetting, null);
 		if (dialogSettings != null)
 		{
-			string data = MyLocalizationManager.LoadKey("_SETTINGS_TITLE");
+			string title = MyLocalizationManager.LoadKey("_SETTINGS_TITLE");
 			// Built once from every SettingsType value. Contains drops repeats that GetValues
 			// returns for enum members sharing a value.
 			if (enabledSettingsTypeList == null)
@@ -435,7 +435,7 @@ public class MainMenuScene : BaseGameScene
 				}
 			}
 			AudioClip backgroundMusic = Object.FindObjectOfType<MainMenuAnimator>().backgroundMusic;
-			dialogSettings.Preconfigure(this, backgroundMusic, data, enabledSettingsTypeList);
+			dialogSettings.Preconfigure(this, backgroundMusic, title, enabledSettingsTypeList);
 			dialogSettings.onBtnFBInvitedClicked = Invite_Social;
 		}
 		_analyticsManager.EmulationBoot();
@@ -443,8 +443,8 @@ public class MainMenuScene : BaseGameScene
 
 	private void DisplayDebugText()
 	{
-		GameObject gameObject = GameObject.Find("ButtonStart");
-		foreach (Transform item in gameObject.transform)
+		GameObject buttonStart = GameObject.Find("ButtonStart");
+		foreach (Transform item in buttonStart.transform)
 		{
 			if (item.name == "BottomLabel")
 			{
