@@ -189,7 +189,7 @@ public static class GameConfigs {
 				}
 
 				//local notification configure
-				for(int i = 0; i < 7; i++)
+				for(int i = 0; i < localNotificationData.Length; i++)
 				{
 					string localNotiStr = "local_notification_" + (i+1);
 					// Keys local_notification_1 to _7 must all exist, since the indexer throws on

@@ -247,8 +247,8 @@ public class MainMenuScene : BaseGameScene
 		StartCoroutine(CRRefreshNativeAds());
 		moreGamesButton.gameObject.SetActive(_accManager.ShowCrossPromotionOnStartUp || !_accManager.IsUnderAge);
 		StartCoroutine(SubscribeTopics());
-		// -1 equals SleepTimeout.NeverSleep, which keeps the screen on while this scene runs.
-		Screen.sleepTimeout = -1;
+		// Keeps the screen on while this scene runs.
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		// The default is written only when the key is missing, so an existing value is kept.
 		if (!PlayerPrefs.HasKey("key_fps_cap"))
 		{
@@ -550,7 +550,7 @@ public class MainMenuScene : BaseGameScene
 		if (GameSave.Instance.CountSave > 0)
 		{
 			gameManager.DIALOG_OPENER.OpenDialog(prefabStartGame, null);
-			for (int i = 0; i <= 2; i++)
+			for (int i = 0; i < GameSave.SLOT_COUNT; i++)
 			{
 				GameSave.Instance.GetSlotModifyTime(i);
 			}

@@ -112,7 +112,7 @@ namespace UnityEngine
 			CurrentScene = string.Empty;
 			Online = true;
 			QuitRequested = false;
-			Screen.sleepTimeout = -2;
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 			dataPath = path ?? Path.Combine(Path.GetTempPath(), "unity-stand-in-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dataPath);
 			PlayerPrefs.Load();

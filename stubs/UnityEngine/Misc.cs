@@ -57,6 +57,12 @@ namespace UnityEngine
 		public static int sleepTimeout { get; set; }
 	}
 
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
 	public static class Mathf
 	{
 		public static bool IsPowerOfTwo(int value) => (value & (value - 1)) == 0;
