@@ -41,10 +41,6 @@ public class AccountManager : MonoBehaviour
 
 	private const string KEY_AGE = "key_user_age";
 
-	private const string KEY_COUNTRY = "key_user_country";
-
-	private const string KEY_LANGUAGE = "key_user_language";
-
 	private const string KEY_AD_BLOCKED_REGION = "key_user_ad_blocked_region";
 
 	private const string KEY_NEWS_SEEN = "key_news_seen";
@@ -176,22 +172,6 @@ public class AccountManager : MonoBehaviour
 		}
 	}
 
-	public string Country
-	{
-		get
-		{
-			return PlayerPrefs.GetString(KEY_COUNTRY, string.Empty);
-		}
-	}
-
-	public string Language
-	{
-		get
-		{
-			return PlayerPrefs.GetString(KEY_LANGUAGE, string.Empty);
-		}
-	}
-
 	public bool IsNewNews
 	{
 		get
@@ -262,8 +242,6 @@ public class AccountManager : MonoBehaviour
 				isProductionAllowed = user.isProductionAllowed;
 				isSubscriptionAllowed = user.isSubscriptionAllowed;
 				PlayerPrefs.SetInt(KEY_AGE, user.age);
-				PlayerPrefs.SetString(KEY_COUNTRY, user.country);
-				PlayerPrefs.SetString(KEY_LANGUAGE, user.language);
 				PlayerPrefs.SetInt(KEY_AD_BLOCKED_REGION, user.adBlockedRegion ? 1 : 0);
 				LoadNewsUpdate();
 			}

@@ -550,10 +550,6 @@ public class MainMenuScene : BaseGameScene
 		if (GameSave.Instance.CountSave > 0)
 		{
 			gameManager.DIALOG_OPENER.OpenDialog(prefabStartGame, null);
-			for (int i = 0; i < GameSave.SLOT_COUNT; i++)
-			{
-				GameSave.Instance.GetSlotModifyTime(i);
-			}
 		}
 		else if (!NetworkManager.Instance.IsConnect || AccountManager.Instance.IsNoAdsVersion || AccountManager.Instance.IsUnderAge || skipShowingAd)
 		{

@@ -15,8 +15,6 @@ namespace CaldeZa
 		public int role;
 		public int age = 18;
 		public bool adBlockedRegion;
-		public string country = "US";
-		public string language = "en";
 		public bool isProductionAllowed = true;
 		public bool isSubscriptionAllowed = true;
 	}
